@@ -1,0 +1,151 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+[Serializable]
+public class DNS_Prefab_1_OLD : MonoBehaviour
+{
+    public Text ui_Text;
+
+    private GameObject target_Camera;
+    private bool face_Camera;
+    public float number_Lifespan;
+    public float number_Size;
+    public bool random_Number_Size;
+    public float random_Size_Min;
+    public float random_Size_Max;
+    public bool is_Dynamic;
+    public float dynamic_Scale;
+    public bool grow;
+    public bool overgrow;
+    public float grow_Speed;
+    public bool spring;
+    private bool spring_Reverse;
+    public float spring_Speed;
+    public float spring_Min;
+    public float spring_Max;
+    public bool rotate;
+    public float rotate_Amount;
+    public Vector3 rotate_Axis;
+    public float number_Speed;
+    public Vector3 launch_Velocity;
+    public bool random_Velocity;
+    public bool fountain_Effect;
+    public bool gravity;
+    public bool random_Speed;
+    public float random_Speed_Min;
+    public float random_Speed_Max;
+    private string damage_Amount;
+    private string number_Color_Temp;
+    private Color number_Color;
+    public bool color_Random;
+    public bool color_Fader;
+    public float color_Fader_Rate;
+    public Color color_Fader_Start;
+    public Color color_Fader_End;
+
+    public virtual void OnEnable() 
+    {
+        face_Camera = true;
+        target_Camera = GameObject.FindGameObjectWithTag("MainCamera");
+        
+        if (!grow) 
+            transform.localScale = new Vector3(number_Size, number_Size, number_Size);
+        if (grow) 
+            transform.localScale = Vector3.zero;
+        if (spring) 
+        {
+            transform.localScale = new Vector3(spring_Min, spring_Min, spring_Min);
+            spring_Reverse = false;
+        }
+        if (random_Number_Size) 
+        {
+            number_Size = UnityEngine.Random.Range(random_Size_Min, random_Size_Max);
+            if (!grow) 
+                transform.localScale = new Vector3(number_Size, number_Size, number_Size);
+        }
+        if (face_Camera && rotate) 
+            transform.LookAt(target_Camera.transform);
+        if (!gravity) 
+            ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).useGravity = false;
+    }
+
+    public virtual void Update() 
+    {
+        bool q = true;
+        if (face_Camera && !rotate) 
+            transform.LookAt(target_Camera.transform);
+        if (rotate) 
+            transform.Rotate((Vector3)(rotate_Axis * (rotate_Amount * Time.deltaTime)));
+        if (grow) if (!overgrow) transform.localScale = Vector3.Lerp((Vector3)transform.localScale, new Vector3(number_Size, number_Size, number_Size), (float)(Time.deltaTime * grow_Speed)); else if (overgrow) 
+        {
+            transform.localScale = Vector3.Lerp((Vector3)transform.localScale, new Vector3((float)(number_Size * 2), (float)(number_Size * 2), (float)(number_Size * 2)), (float)(Time.deltaTime * grow_Speed));
+            if (!((float)transform.localScale.x < (float)((float)number_Size * 1.9f))) 
+                overgrow = false;
+        }
+        if (spring) 
+        {
+            if (!spring_Reverse) 
+            {
+                if (!((float)transform.localScale.x < (float)(spring_Max / 1.1f))) 
+                    spring_Reverse = true;
+                transform.localScale = Vector3.Lerp((Vector3)transform.localScale, new Vector3(spring_Max, spring_Max, spring_Max), (float)(Time.deltaTime * spring_Speed));
+            }
+            if (spring_Reverse == q) 
+            {
+                if (!((float)transform.localScale.x > (float)((float)spring_Min * 1.1f))) 
+                    spring_Reverse = false;
+                transform.localScale = Vector3.Lerp((Vector3)transform.localScale, new Vector3(spring_Min, spring_Min, spring_Min), (float)(Time.deltaTime * spring_Speed));
+            }
+        }
+        if (color_Fader) 
+        {
+            ui_Text.color = Color.Lerp(color_Fader_Start, color_Fader_End, color_Fader_Rate);
+            if (!(color_Fader_Rate >= 1)) 
+                color_Fader_Rate += Time.deltaTime * color_Fader_Rate;
+        }
+    }
+
+    public virtual void ReceiveDamageNumberStats(string damage_Stats) 
+    {
+        SetNumberColor(damage_Stats);
+        damage_Amount = damage_Stats.Remove(damage_Stats.IndexOf("|"));
+        ui_Text.text = damage_Amount;
+        
+        if (is_Dynamic) 
+        {
+            number_Size = damage_Amount.Length * dynamic_Scale;
+            if (!grow) 
+                transform.localScale = new Vector3(number_Size, number_Size, number_Size);
+        }
+        if (random_Velocity) 
+            ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce(new Vector3(UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed)), ForceMode.VelocityChange); else if (fountain_Effect) 
+        {
+            if (launch_Velocity.x > 0 || !((float)launch_Velocity.x >= 0)) ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce(launch_Velocity.x * new Vector3(UnityEngine.Random.Range((float)(number_Speed / 2), (float)number_Speed), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed)), ForceMode.VelocityChange);
+            if (launch_Velocity.y > 0 || !((float)launch_Velocity.y >= 0)) ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce(launch_Velocity.y * new Vector3(UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(number_Speed / 2), (float)number_Speed), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed)), ForceMode.VelocityChange);
+            if (launch_Velocity.z > 0 || !((float)launch_Velocity.z >= 0)) ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce(new Vector3((float)(launch_Velocity.z * UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed)), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(number_Speed / 2), (float)number_Speed)), ForceMode.VelocityChange);
+        } else if (!random_Speed) ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce((Vector3)(launch_Velocity * number_Speed), ForceMode.VelocityChange); else ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce((Vector3)(launch_Velocity * UnityEngine.Random.Range(random_Speed_Min, random_Speed_Max)), ForceMode.VelocityChange);
+        UnityEngine.Object.Destroy(gameObject, number_Lifespan);
+    }
+
+    public virtual void SetNumberColor(string color) 
+    {
+        if (color_Random && !color_Fader) ui_Text.color = new Color(UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value, 1); else if (color_Random && color_Fader) color_Fader_End = new Color(UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value, 1); else if (!color_Random && !color_Fader) 
+        {
+            number_Color_Temp = color.Remove(color.IndexOf("|"));
+            number_Color_Temp = color.Remove(0, color.IndexOf("(") + 1);
+            number_Color.r = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));
+            number_Color_Temp = number_Color_Temp.Remove(0, number_Color_Temp.IndexOf(",") + 1);
+            number_Color.g = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));
+            number_Color_Temp = number_Color_Temp.Remove(0, number_Color_Temp.IndexOf(",") + 1);
+            number_Color.b = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));
+            number_Color_Temp = number_Color_Temp.Remove(0, number_Color_Temp.IndexOf(",") + 1);
+            number_Color.a = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(")")));
+            ui_Text.color = number_Color;
+        }
+    }
+
+    public virtual void Main() 
+    {
+    }
+}
