@@ -2281,6 +2281,7 @@ public class Board : MonoBehaviour {
 
     public void AttackBlk(Vector3 pos)
     {
+        targetBlks = gameAid.GetBadBlk();
         if (targetBlks != null && targetBlks.Length > 0)
         {
             GameObject bullet = Instantiate(preBullet, transform);
