@@ -34,7 +34,7 @@ namespace UnityEngine
         /// <summary>Destroys every object and clears the world: a new scene starts from nothing.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in all.Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
+            DestroyNow(all.Where(g => g.transform.parent == null).ToArray());
             all.Clear();
             invokes.Clear();
             routines.Clear();
@@ -195,9 +195,32 @@ namespace UnityEngine
 
         internal static void ScheduleDestroy(Object obj, float t) => destroyQueue.Add((obj, Time.time + t));
 
-        static void DestroyNow(GameObject go)
+        // Every object of the subtree hears OnDisable and OnDestroy before any of them is gone, as when Unity
+        // closes a scene; a child that a parent's OnDestroy unparents is left alive.
+        static void DestroyNow(params GameObject[] roots)
         {
-            if (go.destroyed) return;
+            var doomed = new List<GameObject>();
+            foreach (GameObject go in roots) Notify(go, doomed);
+            foreach (GameObject go in doomed)
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components)
+                {
+                    c.destroyed = true;
+                    if (c is MonoBehaviour b) StopRoutines(b);
+                }
+                invokes.RemoveAll(i => i.owner.gameObject == (object)go);
+                all.Remove(go);
+            }
+            foreach (GameObject go in roots)
+            {
+                if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
+            }
+        }
+
+        static void Notify(GameObject go, List<GameObject> doomed)
+        {
+            if (go.destroyed || doomed.Contains(go)) return;
             bool active = go.activeInHierarchy;
             foreach (Component c in go.components.ToList())
             {
@@ -208,16 +231,8 @@ namespace UnityEngine
                     Call(b, "OnDestroy");
                 }
             }
-            foreach (Transform child in go.transform.children.ToList()) DestroyNow(child.gameObject);
-            go.destroyed = true;
-            foreach (Component c in go.components)
-            {
-                c.destroyed = true;
-                if (c is MonoBehaviour b) StopRoutines(b);
-            }
-            invokes.RemoveAll(i => i.owner.gameObject == (object)go);
-            if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
-            all.Remove(go);
+            doomed.Add(go);
+            foreach (Transform child in go.transform.children.ToList()) Notify(child.gameObject, doomed);
         }
 
         static void DestroyComponent(Component c)
