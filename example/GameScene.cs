@@ -71,7 +71,7 @@ public class GameScene
         number.AddComponent<Rigidbody>();
         DNS_Prefab_1 numberScript = number.AddComponent<DNS_Prefab_1>();
         numberScript.ui_Text = s.Text("Text", number.transform);
-        numberScript.number_Lifespan = 1;
+        numberScript.number_Lifespan = 2;
         numberScript.number_Size = 1;
         numberScript.number_Speed = 1;
         numberScript.launch_Velocity = Vector3.up;
