@@ -65,7 +65,7 @@ public class BlockGo : MonoBehaviour
 
     void OnLeaveScreen(int i)
     {
-        Destroy(singleParts[i].gameObject);
+        singleParts[i].GetComponent<SpriteRenderer>().enabled = false;
     }
 
     void OnRotateEnd()
