@@ -78,9 +78,13 @@ public class DnsScene
 
         Type spawnerScript = Script(old ? "DNS_PrefabSpawner_OLD" : "DNS_PrefabSpawner");
         scene.Spawner = s.Obj("Spawner", null);
-        Set(scene.Spawner.AddComponent(spawnerScript), "DNS_Prefabs", prefabs);
+        Component main = scene.Spawner.AddComponent(spawnerScript);
+        Set(main, "DNS_Prefabs", prefabs);
+        Set(main, "Spawn_At_Contact_Point", true);
         if (!old)
         {
+            Set(main, "matchSpawnerRotation", true);
+            scene.Spawner.transform.rotation = Quaternion.Euler(0, 0, 30);
             scene.Pooled = s.Obj("PooledSpawner", null, new Vector3(2, -2, 0));
             DNS_PrefabSpawner_Pooled pooled = scene.Pooled.AddComponent<DNS_PrefabSpawner_Pooled>();
             pooled.Pool_Max = 3;
