@@ -248,6 +248,6 @@ public class DnsTests : SceneTest
         S.Run("spawn 2|" + Red);
         GameObject facing = Numbers().Single(n => Text(n) == "2");
         Vector3 toCamera = (Camera.main.transform.position - facing.transform.position).normalized;
-        Assert.True(Vector3.Distance(facing.transform.rotation * Vector3.forward, toCamera) < 0.01f);
+        Assert.True(Vector3.Distance(facing.transform.rotation * new Vector3(0, 0, 1), toCamera) < 0.01f);
     }
 }

@@ -199,7 +199,7 @@ public class GameJobTests : SceneTest
         S.Run("wait 1");
 
         Assert.Equal(new[] { 0, 1, 5, 33, 34, 39 }, bad.Select(b => b.transform.parent.GetComponent<BlockGrid>().gridIdx));
-        GameObject bullet = B.transform.Cast<Transform>().Select(t => t.gameObject).Single(o => o.name.StartsWith("Bullet"));
+        GameObject bullet = Engine.Objects.Single(o => o.name == "Bullet(Clone)");
         Assert.Equal(B.blockGrids[39].transform.position, bullet.transform.position);
     }
 }

@@ -78,9 +78,6 @@ namespace UnityEngine
         public struct MinMaxGradient
         {
             public Color color;
-
-            public MinMaxGradient(Color color) { this.color = color; }
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
 
         // Unity's main module is a handle: what is set on it is set on the system.
@@ -88,7 +85,7 @@ namespace UnityEngine
         {
             internal ParticleSystem system;
 
-            public MinMaxGradient startColor { get => system.startColor; set => system.startColor = value.color; }
+            public MinMaxGradient startColor { get => new MinMaxGradient { color = system.startColor }; set => system.startColor = value.color; }
             public bool loop { get => system.loop; set => system.loop = value; }
         }
 
@@ -105,12 +102,10 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         [NonSerialized] readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        [NonSerialized] readonly List<string> triggers = new List<string>();
 
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
-        public void SetTrigger(string name) => triggers.Add(name);
-        public IReadOnlyList<string> firedTriggers => triggers;
+        public void SetTrigger(string name) => bools[name] = true;
     }
 
     public class AudioClip : Object
@@ -128,7 +123,6 @@ namespace UnityEngine
         public bool mute;
         [NonSerialized] float startAt = -1;
 
-        public void Play() => PlayDelayed(0);
         public void PlayDelayed(float delay) => startAt = Time.time + delay;
         public bool isPlaying => clip != null && startAt >= 0 && Time.time >= startAt && Time.time < startAt + clip.length;
     }

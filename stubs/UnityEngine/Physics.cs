@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Impulse, VelocityChange, Acceleration }
+    public enum ForceMode { Impulse, VelocityChange }
 
     public class Collider2D : Behaviour
     {
@@ -87,14 +87,9 @@ namespace UnityEngine
     {
         public Vector3 velocity;
         public bool useGravity = true;
-        public float mass = 1;
 
-        public void AddForce(Vector3 force, ForceMode mode)
-        {
-            if (mode == ForceMode.VelocityChange) velocity += force;
-            else if (mode == ForceMode.Impulse) velocity += force / mass;
-            else velocity += force / mass * Time.deltaTime;
-        }
+        // A body of unit mass: an impulse changes the velocity as much as a velocity change does.
+        public void AddForce(Vector3 force, ForceMode mode) => velocity += force;
     }
 
     public struct ContactPoint

@@ -1,11 +1,10 @@
 // Stand-in for Unity's engine (UnityEngine): the transform hierarchy, with position, rotation and scale composed. Not Unity.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] Transform parentTransform;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
@@ -39,10 +38,6 @@ namespace UnityEngine
         }
 
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
-
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 
         public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 
