@@ -321,9 +321,7 @@ namespace UnityEngine
             return methods[(type, name)] = m;
         }
 
-        /// <summary>Calls a message method by name, as Unity does; true when the behaviour has one.</summary>
-        internal static bool Call(MonoBehaviour b, string name, object value = null) => Call((Behaviour)b, name, value);
-
+        /// <summary>Calls a message method by name, as Unity does (a coroutine's first part runs at once); true when the behaviour has one.</summary>
         internal static bool Call(Behaviour b, string name, object value = null)
         {
             MethodInfo m = Find(b.GetType(), name);
