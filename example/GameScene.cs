@@ -295,6 +295,8 @@ public class GameScene
                 + (Help.helpFinger.activeSelf && finger != null ? "  finger on " + finger.gridIdx : "")
                 + (Help.areaMask.activeSelf ? "  mask shown, play button" : ""));
         }
+        foreach (GameObject bullet in Engine.Objects.Where(o => o.name == "Bullet(Clone)"))
+            sb.AppendLine("bullet at " + bullet.transform.position);
         foreach (DNS_Prefab_1 n in Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<DNS_Prefab_1>()).Where(n => n != null))
             sb.AppendLine("floating " + n.ui_Text.text);
         return sb.ToString().TrimEnd();
