@@ -35,12 +35,9 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Clone(original, null, true, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Clone(original, parent, true, position, rotation);
 
-        static T Clone<T>(T original, Transform parent, bool place, Vector3 position, Quaternion rotation) where T : Object
-        {
-            GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
-            GameObject copy = Engine.CloneHierarchy(source, parent, place, position, rotation);
-            return original is GameObject ? (T)(Object)copy : (T)(Object)copy.GetComponent(original.GetType());
-        }
+        // The scripts clone game objects (prefabs) only.
+        static T Clone<T>(T original, Transform parent, bool place, Vector3 position, Quaternion rotation) where T : Object =>
+            (T)(Object)Engine.CloneHierarchy((GameObject)(Object)original, parent, place, position, rotation);
     }
 
     public class GameObject : Object
