@@ -120,8 +120,9 @@ public class DnsScene
                 Input.SetButton("Fire1", false);
                 break;
             case "fire2":
+                int frames = int.Parse(arg);
                 Input.SetButton("Fire2", true);
-                session.Frames(int.Parse(arg));
+                session.Frames(frames);
                 Input.SetButton("Fire2", false);
                 break;
             case "prefab": Send("PrefabToUse", int.Parse(arg)); break;

@@ -216,11 +216,12 @@ public class GameScene
                 session.Click(GridAt(int.Parse(arg)).transform.position);
                 break;
             case "pole":
+                Vector3 grid = GridAt(int.Parse(arg)).transform.position;
                 session.Mouse(PoleButton.position, true);
                 session.Frames(1);
-                session.Mouse(GridAt(int.Parse(arg)).transform.position, true);
+                session.Mouse(grid, true);
                 session.Frames(1);
-                session.Mouse(GridAt(int.Parse(arg)).transform.position, false);
+                session.Mouse(grid, false);
                 session.Frames(1);
                 break;
             case "pause": Board.OnGamePause(); break;

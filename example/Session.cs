@@ -42,11 +42,26 @@ public class Session
 
     public static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
 
+    // The commands that take arguments, in their forms from the README.
+    static readonly string[] Forms = { "wait S", "click N (N: a grid of the board on screen)", "pole N (N: a grid of the board on screen)",
+        "sky [N]", "gems N", "attack X Y", "fire2 N", "prefab N", "contact X Y Z" };
+
     /// <summary>Runs one command and answers what the screen shows after it.</summary>
     public string Run(string line)
     {
         string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return Screen();
+        try { return Command(words, line); }
+        catch (Exception e) when (e is FormatException || e is OverflowException || e is ArgumentException || e is IndexOutOfRangeException)
+        {
+            string form = Array.Find(Forms, f => f.StartsWith(words[0] + " "));
+            if (form == null) throw;
+            return "expects: " + form;
+        }
+    }
+
+    string Command(string[] words, string line)
+    {
         switch (words[0])
         {
             case "scene":

@@ -326,10 +326,15 @@ namespace UnityEngine
         {
             MethodInfo m = Find(b.GetType(), name);
             if (m == null) return false;
-            object result = m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { value });
+            object result;
+            try { result = m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { value }); }
+            catch (TargetInvocationException e) { LogException(e.InnerException); return true; }
             if (result is IEnumerator routine && b is MonoBehaviour mb) StartRoutine(mb, routine);
             return true;
         }
+
+        // As Unity's player: a script's exception is written to the console, and the frame and the scene go on.
+        static void LogException(Exception e) => Debug.LogError(e.GetType().Name + ": " + e.Message);
 
         internal static bool Send(GameObject go, string name, object value)
         {
@@ -351,7 +356,10 @@ namespace UnityEngine
 
         static void Advance(Coroutine c)
         {
-            if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy || !c.routine.MoveNext())
+            bool more = false;
+            try { more = !c.owner.destroyed && c.owner.gameObject.activeInHierarchy && c.routine.MoveNext(); }
+            catch (Exception e) { LogException(e); }
+            if (!more)
             {
                 c.done = true;
                 return;
