@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -196,6 +198,62 @@ public class DnsTests : SceneTest
         Assert.Equal(Color.white.ToString(), texts[1].color.ToString());
     }
 
+    // Sets options on every number of the scene, prefabs and pooled copies, as their inspectors would hold them.
+    static void SetOnEveryNumber(params (string field, object value)[] options)
+    {
+        foreach (Component number in Engine.Objects.Select(DnsScene.Number).Where(n => n != null).ToList())
+            foreach (var (field, value) in options) number.GetType().GetField(field).SetValue(number, value);
+    }
+
+    // Spawns one number with each prefab of the scene on screen.
+    void SpawnWithEveryPrefab(string stats)
+    {
+        for (int i = 0; i < (S.Dns.Old ? 7 : 6); i++)
+        {
+            S.Run("prefab " + i);
+            S.Run("spawn " + stats);
+        }
+    }
+
+    [Fact]
+    public void ColourIsReadTheSameUnderACommaLocale()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            foreach (string scene in new[] { "dns", "dns-old" })
+            {
+                S.Run("scene " + scene);
+                SetOnEveryNumber(("color_Random", false), ("color_Fader", false));
+
+                SpawnWithEveryPrefab("1|RGBA(0.250, 0.500, 0.750, 1.000)");
+
+                Assert.Equal(S.Dns.Old ? 7 : 6, Numbers().Count);
+                Assert.All(Numbers(), n => Assert.Equal(new Color(0.25f, 0.5f, 0.75f, 1).ToString(), DnsScene.TextOf(DnsScene.Number(n)).color.ToString()));
+            }
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
+    }
+
+    [Fact]
+    public void FountainLaunchesAlongTheSignOfItsZVelocity()
+    {
+        foreach (string scene in new[] { "dns", "dns-old" })
+        {
+            S.Run("scene " + scene);
+            SetOnEveryNumber(("random_Velocity", false), ("fountain_Effect", true), ("launch_Velocity", new Vector3(0, 0, -1)), ("number_Speed", 2f));
+
+            SpawnWithEveryPrefab("1|" + Red);
+
+            Assert.Equal(S.Dns.Old ? 7 : 6, Numbers().Count);
+            Assert.All(Numbers(), n => Assert.InRange(n.GetComponent<Rigidbody>().velocity.z, -2, -1));
+        }
+    }
+
     [Fact]
     public void GrowingNumberOvershootsThenSettles()
     {
@@ -206,6 +264,29 @@ public class DnsTests : SceneTest
         Assert.True(scales[0] < 0.5f);
         Assert.True(scales.Max() > 1.8f);
         Assert.True(scales.Last() < 1.5f);
+    }
+
+    [Fact]
+    public void ReusedPooledNumberOvershootsAgain()
+    {
+        S.Run("scene dns");
+        SetOnEveryNumber(("grow", true), ("overgrow", true), ("grow_Speed", 5f), ("spring", false), ("is_Dynamic", false), ("random_Number_Size", false), ("number_Size", 1f));
+
+        for (int i = 0; i < 6; i++)
+        {
+            S.Run("prefab " + i);
+            for (int k = 1; k <= 3; k++) S.Run("pooled " + k + "|" + Red);
+            S.Run("wait 1.2");
+            S.Run("pooled 4|" + Red);
+            GameObject reused = Numbers().Single();
+            float max = 0;
+            for (int f = 0; f < 25; f++)
+            {
+                S.Frames(1);
+                max = Math.Max(max, reused.transform.localScale.x);
+            }
+            Assert.True(max > 1.8f, DnsScene.Number(reused).GetType().Name + " grew to " + max);
+        }
     }
 
     [Fact]

@@ -129,7 +129,7 @@ if(random_Velocity){ GetComponent<Rigidbody>().AddForce(new Vector3(Random.Range
 else if(fountain_Effect){
 if((launch_Velocity.x > 0) || (launch_Velocity.x < 0)){ GetComponent<Rigidbody>().AddForce(launch_Velocity.x * new Vector3(Random.Range(number_Speed/2, number_Speed), Random.Range(-number_Speed, number_Speed), Random.Range(-number_Speed, number_Speed)), ForceMode.VelocityChange); }
 if((launch_Velocity.y > 0) || (launch_Velocity.y < 0)){ GetComponent<Rigidbody>().AddForce(launch_Velocity.y * new Vector3(Random.Range(-number_Speed, number_Speed), Random.Range(number_Speed/2, number_Speed), Random.Range(-number_Speed, number_Speed)), ForceMode.VelocityChange); }
-if((launch_Velocity.z > 0) || (launch_Velocity.z < 0)){ GetComponent<Rigidbody>().AddForce(new Vector3(launch_Velocity.z * Random.Range(-number_Speed, number_Speed), Random.Range(-number_Speed, number_Speed), Random.Range(number_Speed/2, number_Speed)), ForceMode.VelocityChange); }
+if((launch_Velocity.z > 0) || (launch_Velocity.z < 0)){ GetComponent<Rigidbody>().AddForce(launch_Velocity.z * new Vector3(Random.Range(-number_Speed, number_Speed), Random.Range(-number_Speed, number_Speed), Random.Range(number_Speed/2, number_Speed)), ForceMode.VelocityChange); }
 }else if(!random_Speed){ GetComponent<Rigidbody>().AddForce(launch_Velocity * number_Speed, ForceMode.VelocityChange); }
 else{ GetComponent<Rigidbody>().AddForce(launch_Velocity * Random.Range(random_Speed_Min, random_Speed_Max), ForceMode.VelocityChange); }
 
@@ -149,13 +149,13 @@ else
 if(!color_Random && !color_Fader){
 number_Color_Temp = color.Remove(color.IndexOf("|"));
 number_Color_Temp = color.Remove(0, color.IndexOf("(") + 1);
-number_Color.r = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));
+number_Color.r = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
 number_Color_Temp = number_Color_Temp.Remove(0, number_Color_Temp.IndexOf(",") + 1);
-number_Color.g = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));
+number_Color.g = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
 number_Color_Temp = number_Color_Temp.Remove(0, number_Color_Temp.IndexOf(",") + 1);
-number_Color.b = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));
+number_Color.b = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
 number_Color_Temp = number_Color_Temp.Remove(0, number_Color_Temp.IndexOf(",") + 1);
-number_Color.a = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(")")));
+number_Color.a = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(")")), System.Globalization.CultureInfo.InvariantCulture);
 ui_Text.color = number_Color;
 }//END No Fading and No Randomness
 

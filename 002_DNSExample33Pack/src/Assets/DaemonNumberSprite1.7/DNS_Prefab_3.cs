@@ -300,7 +300,7 @@ public class DNS_Prefab_3_OLD:MonoBehaviour
 			
 			if (launch_Velocity.z > 0 || launch_Velocity.z < 0)
 			{
-				GetComponent<Rigidbody>().AddForce((new Vector3(launch_Velocity.z * Random.Range(-number_Speed,number_Speed) , Random.Range(-number_Speed,number_Speed), Random.Range(number_Speed/2,number_Speed))), ForceMode.Impulse); 
+				GetComponent<Rigidbody>().AddForce(launch_Velocity.z * (new Vector3(Random.Range(-number_Speed,number_Speed) , Random.Range(-number_Speed,number_Speed), Random.Range(number_Speed/2,number_Speed))), ForceMode.Impulse); 
 			}
 			
 		}
@@ -344,14 +344,14 @@ public class DNS_Prefab_3_OLD:MonoBehaviour
 		
 					//very precise token-breaking for the color initialization...
 					number_Color_Temp = color.Remove(0,color.IndexOf("(")+1);
-					number_Color.r = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));
+					number_Color.r = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
 					number_Color_Temp = number_Color_Temp.Remove(0,number_Color_Temp.IndexOf(",")+1);
-					number_Color.g = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));
+					number_Color.g = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
 					number_Color_Temp = number_Color_Temp.Remove(0,number_Color_Temp.IndexOf(",")+1);
-					number_Color.b = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));
+					number_Color.b = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
 					
 					number_Color_Temp = number_Color_Temp.Remove(0,number_Color_Temp.IndexOf(",")+1);
-					number_Color.a = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(")")));
+					number_Color.a = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(")")), System.Globalization.CultureInfo.InvariantCulture);
 					
 					ui_Text.color = number_Color;	//separated here instead of set in the textbox for future implications of feature, such as vibrancy, animation, and transparency (to a new alpha)
 				}

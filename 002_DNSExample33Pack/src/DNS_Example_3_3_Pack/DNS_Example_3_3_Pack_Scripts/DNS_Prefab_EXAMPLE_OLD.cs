@@ -124,7 +124,7 @@ public class DNS_Prefab_EXAMPLE_OLD : MonoBehaviour
         {
             if (launch_Velocity.x > 0 || !((float)launch_Velocity.x >= 0)) ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce(launch_Velocity.x * new Vector3(UnityEngine.Random.Range((float)(number_Speed / 2), (float)number_Speed), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed)), ForceMode.VelocityChange);
             if (launch_Velocity.y > 0 || !((float)launch_Velocity.y >= 0)) ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce(launch_Velocity.y * new Vector3(UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(number_Speed / 2), (float)number_Speed), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed)), ForceMode.VelocityChange);
-            if (launch_Velocity.z > 0 || !((float)launch_Velocity.z >= 0)) ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce(new Vector3((float)(launch_Velocity.z * UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed)), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(number_Speed / 2), (float)number_Speed)), ForceMode.VelocityChange);
+            if (launch_Velocity.z > 0 || !((float)launch_Velocity.z >= 0)) ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce(launch_Velocity.z * new Vector3(UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(number_Speed / 2), (float)number_Speed)), ForceMode.VelocityChange);
         } else if (!random_Speed) ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce((Vector3)(launch_Velocity * number_Speed), ForceMode.VelocityChange); else ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce((Vector3)(launch_Velocity * UnityEngine.Random.Range(random_Speed_Min, random_Speed_Max)), ForceMode.VelocityChange);
         UnityEngine.Object.Destroy(gameObject, number_Lifespan);
     }
@@ -135,13 +135,13 @@ public class DNS_Prefab_EXAMPLE_OLD : MonoBehaviour
         {
             number_Color_Temp = color.Remove(color.IndexOf("|"));
             number_Color_Temp = color.Remove(0, color.IndexOf("(") + 1);
-            number_Color.r = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));
+            number_Color.r = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
             number_Color_Temp = number_Color_Temp.Remove(0, number_Color_Temp.IndexOf(",") + 1);
-            number_Color.g = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));
+            number_Color.g = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
             number_Color_Temp = number_Color_Temp.Remove(0, number_Color_Temp.IndexOf(",") + 1);
-            number_Color.b = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));
+            number_Color.b = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
             number_Color_Temp = number_Color_Temp.Remove(0, number_Color_Temp.IndexOf(",") + 1);
-            number_Color.a = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(")")));
+            number_Color.a = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(")")), System.Globalization.CultureInfo.InvariantCulture);
             ui_Text.color = number_Color;
         }
     }

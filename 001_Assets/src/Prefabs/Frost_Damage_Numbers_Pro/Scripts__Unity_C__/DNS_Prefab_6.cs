@@ -20,6 +20,7 @@ public class DNS_Prefab_6 : MonoBehaviour
 	public float dynamic_Scale;											// Only if "is_Dynamic". Multiplier for dynamic scaling.
 	public bool grow;													// The prefab will start from zero scale and grow towards its target scale.
 	public bool overgrow;												// Only if "grow" is enabled. Prefab will overshoot its objective and go beyond.
+	private bool overgrow_Reverse;										// Internal trigger.
 	public float grow_Speed;											// Speed of the growth.
 	public bool spring;													// Only if "grow" is disabled. Each prefab will do a 'yoyo' between two scales.
 	private bool spring_Reverse;										// Internal trigger.
@@ -53,6 +54,7 @@ public class DNS_Prefab_6 : MonoBehaviour
 		target_Camera = GameObject.FindGameObjectWithTag ("MainCamera");// Finds the camera.
 		if (!grow) transform.localScale = new Vector3 (number_Size, number_Size, number_Size);// Replaces the set scale with a scale based on the 'number_Size' variable.
 		if (grow) transform.localScale = Vector3.zero;					// Starts from 0 when growing.
+		overgrow_Reverse = false;										// Resets for eventual pooled use.
 		if (spring) 
 		{
 			transform.localScale = new Vector3 (spring_Min, spring_Min, spring_Min);//Resets for eventual pooled use.
@@ -78,11 +80,11 @@ public class DNS_Prefab_6 : MonoBehaviour
 		if (rotate) transform.Rotate(rotate_Axis * (rotate_Amount * Time.deltaTime));//Constant rotation.
 		if (grow) 														// If grow is enabled:
 		{
-			if (!overgrow) transform.localScale = Vector3.Lerp (transform.localScale, new Vector3(number_Size, number_Size, number_Size), Time.deltaTime * grow_Speed);// Grows it. Simple start-to-finish lerping.
+			if (!overgrow || overgrow_Reverse) transform.localScale = Vector3.Lerp (transform.localScale, new Vector3(number_Size, number_Size, number_Size), Time.deltaTime * grow_Speed);// Grows it. Simple start-to-finish lerping.
 			else if (overgrow) 											// If overgrow is enabled:
 			{
 				transform.localScale = Vector3.Lerp (transform.localScale, new Vector3(number_Size * 2, number_Size * 2, number_Size * 2), Time.deltaTime * grow_Speed);// Grows bigger than its target.
-				if (transform.localScale.x >= number_Size*1.9) overgrow = false;// Shortens growth longer than necesary.
+				if (transform.localScale.x >= number_Size*1.9) overgrow_Reverse = true;// Shortens growth longer than necesary.
 			}
 		}
 		if (spring)														// If spring is enabled:
@@ -122,7 +124,7 @@ public class DNS_Prefab_6 : MonoBehaviour
 		{
 			if (launch_Velocity.x > 0 || launch_Velocity.x < 0) GetComponent<Rigidbody>().AddForce (launch_Velocity.x * new Vector3 (Random.Range (number_Speed/2, number_Speed), Random.Range (-number_Speed, number_Speed), Random.Range (-number_Speed, number_Speed)), ForceMode.VelocityChange);// X forces.
 			if (launch_Velocity.y > 0 || launch_Velocity.y < 0) GetComponent<Rigidbody>().AddForce (launch_Velocity.y * new Vector3 (Random.Range (-number_Speed, number_Speed), Random.Range (number_Speed/2, number_Speed), Random.Range (-number_Speed, number_Speed)), ForceMode.VelocityChange);// Y forces.
-			if (launch_Velocity.z > 0 || launch_Velocity.z < 0) GetComponent<Rigidbody>().AddForce (new Vector3 (launch_Velocity.z * Random.Range (-number_Speed, number_Speed), Random.Range (-number_Speed, number_Speed), Random.Range (number_Speed/2, number_Speed)), ForceMode.VelocityChange);// Z forces.
+			if (launch_Velocity.z > 0 || launch_Velocity.z < 0) GetComponent<Rigidbody>().AddForce (launch_Velocity.z * new Vector3 (Random.Range (-number_Speed, number_Speed), Random.Range (-number_Speed, number_Speed), Random.Range (number_Speed/2, number_Speed)), ForceMode.VelocityChange);// Z forces.
 		}
 		else if (!random_Speed) GetComponent<Rigidbody>().AddForce (launch_Velocity * number_Speed, ForceMode.VelocityChange);// Normal velocity application.
 		else GetComponent<Rigidbody>().AddForce(launch_Velocity * Random.Range(random_Speed_Min, random_Speed_Max), ForceMode.VelocityChange);// With random speed.
@@ -143,13 +145,13 @@ public class DNS_Prefab_6 : MonoBehaviour
 		{
 			number_Color_Temp = color.Remove(color.IndexOf("|"));		// Feeds the info from the string into a holder.
 			number_Color_Temp = color.Remove(0, color.IndexOf ("(") + 1);//Isolates the colors as numbers.
-			number_Color.r = float.Parse (number_Color_Temp.Remove (number_Color_Temp.IndexOf (",")));// Red chanell
+			number_Color.r = float.Parse (number_Color_Temp.Remove (number_Color_Temp.IndexOf (",")), System.Globalization.CultureInfo.InvariantCulture);// Red chanell
 			number_Color_Temp = number_Color_Temp.Remove (0, number_Color_Temp.IndexOf (",") + 1);
-			number_Color.g = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));//Green chanell
+			number_Color.g = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);//Green chanell
 			number_Color_Temp = number_Color_Temp.Remove (0, number_Color_Temp.IndexOf (",") + 1);
-			number_Color.b = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));//Blue chanell
+			number_Color.b = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);//Blue chanell
 			number_Color_Temp = number_Color_Temp.Remove (0, number_Color_Temp.IndexOf (",") + 1);
-			number_Color.a = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(")")));//Alpha channell
+			number_Color.a = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(")")), System.Globalization.CultureInfo.InvariantCulture);//Alpha channell
 			ui_Text.color = number_Color;
 		}
 	}

@@ -18,6 +18,7 @@ public class DNS_Prefab_1 : MonoBehaviour {
     public float dynamic_Scale;
     public bool grow; //If true the number will grow in size.
     public bool overgrow; //If true the object size will grow to larger than the max number size, and then reverse.
+    bool overgrow_Reverse;
     public float grow_Speed; //Rate of the grow effect if true.
     public bool spring;
     bool spring_Reverse;
@@ -61,6 +62,7 @@ public class DNS_Prefab_1 : MonoBehaviour {
         if (grow)
         {
             transform.localScale = Vector3.zero;
+            overgrow_Reverse = false;
         }
 
         if (spring)
@@ -113,7 +115,7 @@ public class DNS_Prefab_1 : MonoBehaviour {
         //all grow effects here
         if (grow == true)
         {
-            if (!overgrow)
+            if (!overgrow || overgrow_Reverse)
             {
                 transform.localScale = Vector3.Lerp(transform.localScale, new Vector3(number_Size, number_Size, number_Size), Time.deltaTime * grow_Speed);
             }
@@ -124,7 +126,7 @@ public class DNS_Prefab_1 : MonoBehaviour {
 
                 if (transform.localScale.x >= number_Size * 1.9)
                 {
-                    overgrow = false;
+                    overgrow_Reverse = true;
                 }
             }
         }
@@ -205,7 +207,7 @@ public class DNS_Prefab_1 : MonoBehaviour {
 
             if (launch_Velocity.z > 0f || launch_Velocity.z < 0f)
             {
-                transform.GetComponent<Rigidbody>().AddForce(new Vector3(launch_Velocity.z * Random.Range(-number_Speed, number_Speed), Random.Range(-number_Speed, number_Speed), Random.Range(number_Speed / 2, number_Speed)), ForceMode.Impulse);
+                transform.GetComponent<Rigidbody>().AddForce(launch_Velocity.z * new Vector3(Random.Range(-number_Speed, number_Speed), Random.Range(-number_Speed, number_Speed), Random.Range(number_Speed / 2, number_Speed)), ForceMode.Impulse);
             }
         }
 
@@ -249,13 +251,13 @@ public class DNS_Prefab_1 : MonoBehaviour {
             //Split string to retrieve image color and set accordingly for the numbers. 
             number_Color_Temp = color.Remove(color.IndexOf("|"));
             number_Color_Temp = color.Remove(0, color.IndexOf("(") + 1);
-            number_Color.r = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));
+            number_Color.r = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
             number_Color_Temp = number_Color_Temp.Remove(0, number_Color_Temp.IndexOf(",") + 1);
-            number_Color.g = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));
+            number_Color.g = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
             number_Color_Temp = number_Color_Temp.Remove(0, number_Color_Temp.IndexOf(",") + 1);
-            number_Color.b = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")));
+            number_Color.b = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
             number_Color_Temp = number_Color_Temp.Remove(0, number_Color_Temp.IndexOf(",") + 1);
-            number_Color.a = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(")")));
+            number_Color.a = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(")")), System.Globalization.CultureInfo.InvariantCulture);
 
             ui_Text.color = number_Color; //set the color
         }

@@ -35,6 +35,7 @@ public class DNS_Prefab_4 : MonoBehaviour {
 	// Damage number grows from scale 0
 	public bool grow = false;
 	public bool overgrow = false;
+	private bool overgrow_Reverse = false;
 	public float grow_Speed = 1;
 
 	// Damage number "springs" in and out of scale size
@@ -97,6 +98,7 @@ public class DNS_Prefab_4 : MonoBehaviour {
 		}
 		if (grow == true) {
 			transform.localScale = Vector3.zero;
+			overgrow_Reverse = false;
 		}
 
 		if (spring == true) {
@@ -127,11 +129,11 @@ public class DNS_Prefab_4 : MonoBehaviour {
 		
 		if (grow == true) {
 		
-			if (overgrow == false) {
+			if (overgrow == false || overgrow_Reverse == true) {
 				transform.localScale = Vector3.Lerp (transform.localScale, new Vector3 (number_Size, number_Size, number_Size), Time.deltaTime * grow_Speed);
 			} else if (overgrow == true) {
 				transform.localScale = Vector3.Lerp (transform.localScale, new Vector3 (number_Size*2, number_Size*2, number_Size*2), Time.deltaTime * grow_Speed);
-				if (transform.localScale.x >= number_Size * 1.9) {overgrow = false;}
+				if (transform.localScale.x >= number_Size * 1.9) {overgrow_Reverse = true;}
 			}
 
 		}
@@ -212,13 +214,13 @@ public class DNS_Prefab_4 : MonoBehaviour {
 		} else if (color_Random == false && color_Fader == false) {
 			number_Color_Temp = color.Remove (color.IndexOf ("|"));
 			number_Color_Temp = color.Remove (0, color.IndexOf ("(") + 1);
-			number_Color.r = float.Parse (number_Color_Temp.Remove (number_Color_Temp.IndexOf (",")));
+			number_Color.r = float.Parse (number_Color_Temp.Remove (number_Color_Temp.IndexOf (",")), System.Globalization.CultureInfo.InvariantCulture);
 			number_Color_Temp = number_Color_Temp.Remove (0, number_Color_Temp.IndexOf (",") + 1);
-			number_Color.g = float.Parse (number_Color_Temp.Remove (number_Color_Temp.IndexOf (",")));
+			number_Color.g = float.Parse (number_Color_Temp.Remove (number_Color_Temp.IndexOf (",")), System.Globalization.CultureInfo.InvariantCulture);
 			number_Color_Temp = number_Color_Temp.Remove (0, number_Color_Temp.IndexOf (",") + 1);
-			number_Color.b = float.Parse (number_Color_Temp.Remove (number_Color_Temp.IndexOf (",")));
+			number_Color.b = float.Parse (number_Color_Temp.Remove (number_Color_Temp.IndexOf (",")), System.Globalization.CultureInfo.InvariantCulture);
 			number_Color_Temp = number_Color_Temp.Remove (0, number_Color_Temp.IndexOf (",") + 1);
-			number_Color.a = float.Parse (number_Color_Temp.Remove (number_Color_Temp.IndexOf (")")));
+			number_Color.a = float.Parse (number_Color_Temp.Remove (number_Color_Temp.IndexOf (")")), System.Globalization.CultureInfo.InvariantCulture);
 
 			ui_Text.color = number_Color;
 		}
