@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 [Serializable]
@@ -16,7 +15,7 @@ public class DNS_PrefabSpawner_OLD : MonoBehaviour
 
     public virtual void SpawnDNSPrefab(string stats) 
     {
-        if (RuntimeServices.EqualityOperator(DNS_SpawnPoint, null) || !Spawn_At_Contact_Point || follow_Spawner) 
+        if (!Spawn_At_Contact_Point || follow_Spawner) 
             DNS_SpawnPoint = transform.position;
         damage_Number_Spawned = (GameObject)UnityEngine.Object.Instantiate(DNS_Prefabs[DNS_Prefabs_Index], DNS_SpawnPoint, Quaternion.identity);
         damage_Number_Spawned.SendMessage("ReceiveDamageNumberStats", stats, SendMessageOptions.DontRequireReceiver);

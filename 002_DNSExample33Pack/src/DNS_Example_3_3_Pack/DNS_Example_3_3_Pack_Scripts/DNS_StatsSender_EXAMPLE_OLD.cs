@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 [Serializable]
@@ -23,13 +22,13 @@ public class DNS_StatsSender_EXAMPLE_OLD : MonoBehaviour
         {
             other.gameObject.BroadcastMessage("ContactPointPosition", other.contacts[0].point, SendMessageOptions.DontRequireReceiver);
             other.gameObject.BroadcastMessage("PrefabToUse", 0, SendMessageOptions.DontRequireReceiver);
-            other.gameObject.BroadcastMessage("SpawnDNSPrefab", RuntimeServices.op_Addition(RuntimeServices.op_Addition(DNS_Stats, "|"), DNS_Text_Color.ToString()), SendMessageOptions.DontRequireReceiver);
+            other.gameObject.BroadcastMessage("SpawnDNSPrefab", DNS_Stats + "|" + DNS_Text_Color.ToString(), SendMessageOptions.DontRequireReceiver);
             Destroy(gameObject);
         } else 
         {
             other.gameObject.BroadcastMessage("ContactPointPosition", other.contacts[0].point, SendMessageOptions.DontRequireReceiver);
             other.gameObject.BroadcastMessage("PrefabToUse", 0, SendMessageOptions.DontRequireReceiver);
-            other.gameObject.BroadcastMessage("SpawnDNSPrefab", RuntimeServices.op_Addition(RuntimeServices.op_Addition(DNS_Stats, "|"), DNS_Text_Color.ToString()), SendMessageOptions.DontRequireReceiver);
+            other.gameObject.BroadcastMessage("SpawnDNSPrefab", DNS_Stats + "|" + DNS_Text_Color.ToString(), SendMessageOptions.DontRequireReceiver);
             ((Collider)gameObject.GetComponent(typeof(Collider))).enabled = false;
             ((Renderer)gameObject.GetComponent(typeof(Renderer))).enabled = false;
             StartCoroutine(BurnedExample(other.gameObject, 3));
@@ -42,7 +41,7 @@ public class DNS_StatsSender_EXAMPLE_OLD : MonoBehaviour
         yield return new WaitForSeconds((float)1);
         DNS_Stats = "BURNED!";
         DNS_Text_Color = Color.red;
-        target.gameObject.BroadcastMessage("SpawnDNSPrefab", RuntimeServices.op_Addition(RuntimeServices.op_Addition(DNS_Stats, "|"), DNS_Text_Color.ToString()), SendMessageOptions.DontRequireReceiver);
+        target.gameObject.BroadcastMessage("SpawnDNSPrefab", DNS_Stats + "|" + DNS_Text_Color.ToString(), SendMessageOptions.DontRequireReceiver);
         target.gameObject.BroadcastMessage("SetDNSPrefab_ParticleSystem", DNS_ParticleSystem, SendMessageOptions.DontRequireReceiver);
         yield return new WaitForSeconds((float)1);
         DNS_Stats = "10";
@@ -50,7 +49,7 @@ public class DNS_StatsSender_EXAMPLE_OLD : MonoBehaviour
         int count = default(int);
         while (count < length) 
         {
-            target.gameObject.BroadcastMessage("SpawnDNSPrefab", RuntimeServices.op_Addition(RuntimeServices.op_Addition(DNS_Stats, "|"), DNS_Text_Color.ToString()), SendMessageOptions.DontRequireReceiver);
+            target.gameObject.BroadcastMessage("SpawnDNSPrefab", DNS_Stats + "|" + DNS_Text_Color.ToString(), SendMessageOptions.DontRequireReceiver);
             target.gameObject.BroadcastMessage("SetDNSPrefab_ParticleSystem", DNS_ParticleSystem, SendMessageOptions.DontRequireReceiver);
             yield return new WaitForSeconds((float)1);
             count++;

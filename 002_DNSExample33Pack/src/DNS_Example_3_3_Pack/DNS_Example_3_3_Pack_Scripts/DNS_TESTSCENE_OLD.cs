@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 [Serializable]
@@ -10,9 +9,9 @@ public class DNS_TESTSCENE_OLD : MonoBehaviour
     public virtual void Update() 
     {
         if (Input.GetButtonDown("Fire1")) 
-            prefab_Spawner.gameObject.SendMessage("SpawnDNSPrefab", RuntimeServices.op_Addition(RuntimeServices.op_Addition((object)Mathf.RoundToInt((float)UnityEngine.Random.Range(0, 1000)), "|"), Color.black.ToString()), SendMessageOptions.DontRequireReceiver);
+            prefab_Spawner.gameObject.SendMessage("SpawnDNSPrefab", Mathf.RoundToInt(UnityEngine.Random.Range(0, 1000)) + "|" + Color.black.ToString(), SendMessageOptions.DontRequireReceiver);
         if (Input.GetButton("Fire2")) 
-            prefab_Spawner.gameObject.SendMessage("SpawnDNSPrefab", RuntimeServices.op_Addition(RuntimeServices.op_Addition((object)Mathf.RoundToInt((float)UnityEngine.Random.Range(0, 1000)), "|"), Color.black.ToString()), SendMessageOptions.DontRequireReceiver);
+            prefab_Spawner.gameObject.SendMessage("SpawnDNSPrefab", Mathf.RoundToInt(UnityEngine.Random.Range(0, 1000)) + "|" + Color.black.ToString(), SendMessageOptions.DontRequireReceiver);
     }
 
     public virtual void Main() 
