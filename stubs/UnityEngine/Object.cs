@@ -74,7 +74,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() where T : class => components.OfType<T>().FirstOrDefault(c => !((Object)(object)c).destroyed);
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type) => Engine.AddComponent(this, type);
 
@@ -111,7 +110,6 @@ namespace UnityEngine
         public override string name { get => owner.name; set => owner.name = value; }
 
         public T GetComponent<T>() where T : class => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
 
         // Called by the engine when the object becomes active in the hierarchy, and when it stops being so.
         internal virtual void EngineEnable() { }

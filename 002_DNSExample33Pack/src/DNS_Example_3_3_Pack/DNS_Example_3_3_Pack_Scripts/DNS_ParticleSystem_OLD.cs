@@ -7,7 +7,7 @@ public class DNS_ParticleSystem_OLD : MonoBehaviour
 {
     public virtual IEnumerator CheckPlayState() 
     {
-        while (((ParticleSystem)transform.GetComponent(typeof(ParticleSystem))).isPlaying) yield return new WaitForSeconds((float)1);
+        while (transform.GetComponent<ParticleSystem>().isPlaying) yield return new WaitForSeconds(1);
         UnityEngine.Object.Destroy(gameObject);
     }
 

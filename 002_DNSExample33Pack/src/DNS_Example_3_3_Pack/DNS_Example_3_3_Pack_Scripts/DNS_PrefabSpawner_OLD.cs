@@ -17,7 +17,7 @@ public class DNS_PrefabSpawner_OLD : MonoBehaviour
     {
         if (!Spawn_At_Contact_Point || follow_Spawner) 
             DNS_SpawnPoint = transform.position;
-        damage_Number_Spawned = (GameObject)UnityEngine.Object.Instantiate(DNS_Prefabs[DNS_Prefabs_Index], DNS_SpawnPoint, Quaternion.identity);
+        damage_Number_Spawned = UnityEngine.Object.Instantiate(DNS_Prefabs[DNS_Prefabs_Index], DNS_SpawnPoint, Quaternion.identity);
         damage_Number_Spawned.SendMessage("ReceiveDamageNumberStats", stats, SendMessageOptions.DontRequireReceiver);
     }
 

@@ -67,35 +67,34 @@ public class DNS_Prefab_1_OLD : MonoBehaviour
         if (face_Camera && rotate) 
             transform.LookAt(target_Camera.transform);
         if (!gravity) 
-            ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).useGravity = false;
+            transform.GetComponent<Rigidbody>().useGravity = false;
     }
 
     public virtual void Update() 
     {
-        bool q = true;
         if (face_Camera && !rotate) 
             transform.LookAt(target_Camera.transform);
         if (rotate) 
-            transform.Rotate((Vector3)(rotate_Axis * (rotate_Amount * Time.deltaTime)));
-        if (grow) if (!overgrow) transform.localScale = Vector3.Lerp((Vector3)transform.localScale, new Vector3(number_Size, number_Size, number_Size), (float)(Time.deltaTime * grow_Speed)); else if (overgrow) 
+            transform.Rotate(rotate_Axis * (rotate_Amount * Time.deltaTime));
+        if (grow) if (!overgrow) transform.localScale = Vector3.Lerp(transform.localScale, new Vector3(number_Size, number_Size, number_Size), Time.deltaTime * grow_Speed); else if (overgrow) 
         {
-            transform.localScale = Vector3.Lerp((Vector3)transform.localScale, new Vector3((float)(number_Size * 2), (float)(number_Size * 2), (float)(number_Size * 2)), (float)(Time.deltaTime * grow_Speed));
-            if (!((float)transform.localScale.x < (float)((float)number_Size * 1.9f))) 
+            transform.localScale = Vector3.Lerp(transform.localScale, new Vector3(number_Size * 2, number_Size * 2, number_Size * 2), Time.deltaTime * grow_Speed);
+            if (!(transform.localScale.x < number_Size * 1.9f)) 
                 overgrow = false;
         }
         if (spring) 
         {
             if (!spring_Reverse) 
             {
-                if (!((float)transform.localScale.x < (float)(spring_Max / 1.1f))) 
+                if (!(transform.localScale.x < spring_Max / 1.1f)) 
                     spring_Reverse = true;
-                transform.localScale = Vector3.Lerp((Vector3)transform.localScale, new Vector3(spring_Max, spring_Max, spring_Max), (float)(Time.deltaTime * spring_Speed));
+                transform.localScale = Vector3.Lerp(transform.localScale, new Vector3(spring_Max, spring_Max, spring_Max), Time.deltaTime * spring_Speed);
             }
-            if (spring_Reverse == q) 
+            if (spring_Reverse) 
             {
-                if (!((float)transform.localScale.x > (float)((float)spring_Min * 1.1f))) 
+                if (!(transform.localScale.x > spring_Min * 1.1f)) 
                     spring_Reverse = false;
-                transform.localScale = Vector3.Lerp((Vector3)transform.localScale, new Vector3(spring_Min, spring_Min, spring_Min), (float)(Time.deltaTime * spring_Speed));
+                transform.localScale = Vector3.Lerp(transform.localScale, new Vector3(spring_Min, spring_Min, spring_Min), Time.deltaTime * spring_Speed);
             }
         }
         if (color_Fader) 
@@ -119,12 +118,12 @@ public class DNS_Prefab_1_OLD : MonoBehaviour
                 transform.localScale = new Vector3(number_Size, number_Size, number_Size);
         }
         if (random_Velocity) 
-            ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce(new Vector3(UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed)), ForceMode.VelocityChange); else if (fountain_Effect) 
+            transform.GetComponent<Rigidbody>().AddForce(new Vector3(UnityEngine.Random.Range(-number_Speed, number_Speed), UnityEngine.Random.Range(-number_Speed, number_Speed), UnityEngine.Random.Range(-number_Speed, number_Speed)), ForceMode.VelocityChange); else if (fountain_Effect) 
         {
-            if (launch_Velocity.x > 0 || !((float)launch_Velocity.x >= 0)) ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce(launch_Velocity.x * new Vector3(UnityEngine.Random.Range((float)(number_Speed / 2), (float)number_Speed), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed)), ForceMode.VelocityChange);
-            if (launch_Velocity.y > 0 || !((float)launch_Velocity.y >= 0)) ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce(launch_Velocity.y * new Vector3(UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(number_Speed / 2), (float)number_Speed), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed)), ForceMode.VelocityChange);
-            if (launch_Velocity.z > 0 || !((float)launch_Velocity.z >= 0)) ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce(launch_Velocity.z * new Vector3(UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(-number_Speed), (float)number_Speed), UnityEngine.Random.Range((float)(number_Speed / 2), (float)number_Speed)), ForceMode.VelocityChange);
-        } else if (!random_Speed) ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce((Vector3)(launch_Velocity * number_Speed), ForceMode.VelocityChange); else ((Rigidbody)transform.GetComponent(typeof(Rigidbody))).AddForce((Vector3)(launch_Velocity * UnityEngine.Random.Range(random_Speed_Min, random_Speed_Max)), ForceMode.VelocityChange);
+            if (launch_Velocity.x > 0 || !(launch_Velocity.x >= 0)) transform.GetComponent<Rigidbody>().AddForce(launch_Velocity.x * new Vector3(UnityEngine.Random.Range(number_Speed / 2, number_Speed), UnityEngine.Random.Range(-number_Speed, number_Speed), UnityEngine.Random.Range(-number_Speed, number_Speed)), ForceMode.VelocityChange);
+            if (launch_Velocity.y > 0 || !(launch_Velocity.y >= 0)) transform.GetComponent<Rigidbody>().AddForce(launch_Velocity.y * new Vector3(UnityEngine.Random.Range(-number_Speed, number_Speed), UnityEngine.Random.Range(number_Speed / 2, number_Speed), UnityEngine.Random.Range(-number_Speed, number_Speed)), ForceMode.VelocityChange);
+            if (launch_Velocity.z > 0 || !(launch_Velocity.z >= 0)) transform.GetComponent<Rigidbody>().AddForce(launch_Velocity.z * new Vector3(UnityEngine.Random.Range(-number_Speed, number_Speed), UnityEngine.Random.Range(-number_Speed, number_Speed), UnityEngine.Random.Range(number_Speed / 2, number_Speed)), ForceMode.VelocityChange);
+        } else if (!random_Speed) transform.GetComponent<Rigidbody>().AddForce(launch_Velocity * number_Speed, ForceMode.VelocityChange); else transform.GetComponent<Rigidbody>().AddForce(launch_Velocity * UnityEngine.Random.Range(random_Speed_Min, random_Speed_Max), ForceMode.VelocityChange);
         UnityEngine.Object.Destroy(gameObject, number_Lifespan);
     }
 
@@ -134,13 +133,13 @@ public class DNS_Prefab_1_OLD : MonoBehaviour
         {
             number_Color_Temp = color.Remove(color.IndexOf("|"));
             number_Color_Temp = color.Remove(0, color.IndexOf("(") + 1);
-            number_Color.r = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
+            number_Color.r = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
             number_Color_Temp = number_Color_Temp.Remove(0, number_Color_Temp.IndexOf(",") + 1);
-            number_Color.g = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
+            number_Color.g = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
             number_Color_Temp = number_Color_Temp.Remove(0, number_Color_Temp.IndexOf(",") + 1);
-            number_Color.b = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
+            number_Color.b = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(",")), System.Globalization.CultureInfo.InvariantCulture);
             number_Color_Temp = number_Color_Temp.Remove(0, number_Color_Temp.IndexOf(",") + 1);
-            number_Color.a = (float) float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(")")), System.Globalization.CultureInfo.InvariantCulture);
+            number_Color.a = float.Parse(number_Color_Temp.Remove(number_Color_Temp.IndexOf(")")), System.Globalization.CultureInfo.InvariantCulture);
             ui_Text.color = number_Color;
         }
     }

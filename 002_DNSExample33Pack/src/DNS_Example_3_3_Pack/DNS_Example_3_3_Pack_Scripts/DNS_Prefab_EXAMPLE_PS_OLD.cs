@@ -10,7 +10,7 @@ public class DNS_Prefab_EXAMPLE_PS_OLD : MonoBehaviour
 
     public virtual void Awake() 
     {
-        if ((bool)particle_System_GameObject && (bool)particle_System_GameObject.GetComponent<DNS_ParticleSystem_OLD>()) 
+        if (particle_System_GameObject && particle_System_GameObject.GetComponent<DNS_ParticleSystem_OLD>()) 
         {
             particle_System_GameObject = (GameObject)Instantiate(Resources.Load(particle_System_GameObject.name), transform.position, Quaternion.identity);
             particle_System_GameObject.transform.parent = transform;
@@ -21,7 +21,7 @@ public class DNS_Prefab_EXAMPLE_PS_OLD : MonoBehaviour
 
     public virtual void CheckPlayOptions() 
     {
-        if ((bool)particle_System_GameObject) if (play_On_Destroy) particle_System_GameObject.gameObject.SetActive(false); else if (!play_On_Destroy) particle_System_GameObject.gameObject.SetActive(true);
+        if (particle_System_GameObject) if (play_On_Destroy) particle_System_GameObject.gameObject.SetActive(false); else if (!play_On_Destroy) particle_System_GameObject.gameObject.SetActive(true);
     }
 
     public virtual void ReceiveParticleSystem(string received_ParticleSystem) 
@@ -34,7 +34,7 @@ public class DNS_Prefab_EXAMPLE_PS_OLD : MonoBehaviour
 
     public virtual void OnDestroy() 
     {
-        if (play_On_Destroy && (bool)particle_System_GameObject) 
+        if (play_On_Destroy && particle_System_GameObject) 
         {
             particle_System_GameObject.gameObject.SetActive(true);
             particle_System_GameObject.transform.parent = null;

@@ -29,8 +29,8 @@ public class DNS_StatsSender_EXAMPLE_OLD : MonoBehaviour
             other.gameObject.BroadcastMessage("ContactPointPosition", other.contacts[0].point, SendMessageOptions.DontRequireReceiver);
             other.gameObject.BroadcastMessage("PrefabToUse", 0, SendMessageOptions.DontRequireReceiver);
             other.gameObject.BroadcastMessage("SpawnDNSPrefab", DNS_Stats + "|" + DNS_Text_Color.ToString(), SendMessageOptions.DontRequireReceiver);
-            ((Collider)gameObject.GetComponent(typeof(Collider))).enabled = false;
-            ((Renderer)gameObject.GetComponent(typeof(Renderer))).enabled = false;
+            gameObject.GetComponent<Collider>().enabled = false;
+            gameObject.GetComponent<Renderer>().enabled = false;
             StartCoroutine(BurnedExample(other.gameObject, 3));
         }
     }
@@ -38,20 +38,20 @@ public class DNS_StatsSender_EXAMPLE_OLD : MonoBehaviour
     public virtual IEnumerator BurnedExample(GameObject target, int length) 
     {
         target.gameObject.BroadcastMessage("FollowSpawner", SendMessageOptions.DontRequireReceiver);
-        yield return new WaitForSeconds((float)1);
+        yield return new WaitForSeconds(1);
         DNS_Stats = "BURNED!";
         DNS_Text_Color = Color.red;
         target.gameObject.BroadcastMessage("SpawnDNSPrefab", DNS_Stats + "|" + DNS_Text_Color.ToString(), SendMessageOptions.DontRequireReceiver);
         target.gameObject.BroadcastMessage("SetDNSPrefab_ParticleSystem", DNS_ParticleSystem, SendMessageOptions.DontRequireReceiver);
-        yield return new WaitForSeconds((float)1);
+        yield return new WaitForSeconds(1);
         DNS_Stats = "10";
         DNS_Text_Color = Color.red;
-        int count = default(int);
+        int count = 0;
         while (count < length) 
         {
             target.gameObject.BroadcastMessage("SpawnDNSPrefab", DNS_Stats + "|" + DNS_Text_Color.ToString(), SendMessageOptions.DontRequireReceiver);
             target.gameObject.BroadcastMessage("SetDNSPrefab_ParticleSystem", DNS_ParticleSystem, SendMessageOptions.DontRequireReceiver);
-            yield return new WaitForSeconds((float)1);
+            yield return new WaitForSeconds(1);
             count++;
         }
         Destroy(gameObject);
