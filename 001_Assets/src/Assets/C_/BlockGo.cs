@@ -40,7 +40,7 @@ public class BlockGo : MonoBehaviour
                 singlePartsRender[i].GetComponent<TrailRenderer>().endColor = c;
             }
 
-            float delayt = Random.Range(0f, (float)singleParts.Count) * 0.06f;
+            float delayt = Random.Range(0f, singleParts.Count) * 0.06f;
 
             Hashtable ht = new Hashtable();
             ht.Add("y", transform.position.y + 40);            

@@ -68,7 +68,7 @@ public class BlockGrid : MonoBehaviour
             return;
         }
         
-        Color32 gcolor = new Color32((byte)208,(byte)16,(byte)76,255);
+        Color32 gcolor = new Color32(208,16,76,255);
         var em = effect.main;
         em.startColor = new ParticleSystem.MinMaxGradient()
         {

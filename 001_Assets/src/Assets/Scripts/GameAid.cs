@@ -83,7 +83,6 @@ public class GameAid : MonoBehaviour {
         maxval = 0;
         maxvalnum = 0;
         unsamenum = 0;
-        List<BlockGrid> bgs = Board.instance.blockGrids;
         List<Block> blks = new List<Block>();
         if ((grid.gridIdx % 5) % 2 == 0) {
             Block otherb = GetBlk(grid.gridIdx - 5, -1);

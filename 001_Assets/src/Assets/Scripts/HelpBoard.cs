@@ -322,7 +322,6 @@ public class HelpBoard : MonoBehaviour {
 		if (samebs.Count > 2) {
 			grid.block.RenderLayerUp ();
 			numNeedToMove = samebs.Count;
-			int dtotal = samebs.Count;
 			foreach (BlockGrid bgrid in samebs) {
 				bgrid.block.DoDel (grid, bgrid, (core, fgrid) => {
 					numNeedToMove--;
@@ -456,7 +455,6 @@ public class HelpBoard : MonoBehaviour {
 		if (samebs.Count > 2) {
 			grid.block.RenderLayerUp ();
 			numNeedToMove = samebs.Count;
-			int dtotal = samebs.Count;
 			foreach (BlockGrid bgrid in samebs) {
 				bgrid.block.DoDel (grid, bgrid, (core, fgrid) => {
 					numNeedToMove--;
@@ -560,7 +558,7 @@ public class HelpBoard : MonoBehaviour {
 
 	}
 	void ShowHelpFinger(int gidx){
-		helpFinger.transform.position = blockGrids [gidx].transform.position + new Vector3(0.25f,0f - 0.36f,0f);
+		helpFinger.transform.position = blockGrids [gidx].transform.position + new Vector3(0.25f,-0.36f,0f);
 		helpFinger.SetActive (true);
 	}
 	void HideHelpFinger(){
