@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// One test a job of the damage-number kits, then the rules they rest on, through the example's dns scenes.
+// One test for each feature of the damage-number kits, then the rules they rest on, through the example's dns scenes.
 public class DnsTests : SceneTest
 {
     const string Red = "RGBA(1.000, 0.000, 0.000, 1.000)";

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules, branches and error paths the game's jobs rest on.
+// The rules, branches and error paths the game's features rest on.
 public class GameRuleTests : SceneTest
 {
     int[] Neighbours(int grid) => B.blockGrids[grid].adjoinBlocks.Select(g => g.gridIdx).OrderBy(i => i).ToArray();

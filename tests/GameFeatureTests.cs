@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// One test a job of the game scene, each through the example's scene and commands.
-public class GameJobTests : SceneTest
+// One test for each feature of the game scene, each through the example's scene and commands.
+public class GameFeatureTests : SceneTest
 {
     [Fact]
     public void NewGameDealsTheBoardTheBufferAndFifteenGems()
