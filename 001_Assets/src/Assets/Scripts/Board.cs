@@ -1172,7 +1172,7 @@ public class Board : MonoBehaviour {
 	
 	void WriteBestScoreInfo()
     {
-        SaveData sd = new SaveData();
+        SaveData sd = SaveData.Load(Application.persistentDataPath + "/" + nameOfSaveData + ".uml") ?? new SaveData();
         sd["bestScore"] = bestScore;
         sd["bestBlockValue"] = bestBlockValue;
         sd.Save(Application.persistentDataPath + "/" + nameOfSaveData + ".uml");
@@ -2087,7 +2087,10 @@ public class Board : MonoBehaviour {
 
             PlayBlockGoSnd(transform.position);
 
-            enegyBar.Clear();
+            if (max > 0)
+            {
+                enegyBar.Clear();
+            }
             SaveGameData();
         }
     }

@@ -28,8 +28,8 @@ public class BtnRandDel : MonoBehaviour {
         }
         if (delCounts<delCountMax) {
             curCount.text = delCounts.ToString();
-            curCount.gameObject.SetActive(true);
-            gemsIcon.SetActive(false);
+            curCount.gameObject.SetActive(delCounts > 0);
+            gemsIcon.SetActive(delCounts == 0);
             int tSec = delSecMax - delCurSec;
             System.TimeSpan curTime = new System.TimeSpan(0, tSec / 60, tSec % 60);
             btnText.text = string.Format("{0:D2}:{1:D2}", curTime.Minutes, curTime.Seconds);

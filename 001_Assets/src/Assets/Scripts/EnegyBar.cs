@@ -40,13 +40,13 @@ public class EnegyBar : MonoBehaviour {
         enegyNum += n;
         int mm = 0;
         if (enegyNum > enegyMax) {
-            mm = enegyNum % enegyMax;
+            mm = enegyNum - enegyMax;
             enegyNum = enegyMax;
         }
         ani.SetTrigger("OnAdd");
         Board.instance.PlayEnegyUpSnd();
         Board.instance.SaveGameData();            
-        StopCoroutine("LineMove");
+        StopAllCoroutines();
         StartCoroutine(LineMove(segPos[enegyNum], 0.2f, () => {
             if (enegyNum == enegyMax && Board.instance.GetClickEnable()) {
                 Board.instance.DelBlockByColor();
@@ -68,7 +68,7 @@ public class EnegyBar : MonoBehaviour {
         ani.SetTrigger("OnAdd");
         Board.instance.PlayEnegyUpSnd();
         Board.instance.SaveGameData();
-        StopCoroutine("LineMove");
+        StopAllCoroutines();
         StartCoroutine(LineMove(segPos[enegyNum], 0.2f, () => {
             UpdateEnegy();
         }));

@@ -228,7 +228,7 @@ public class GameAid : MonoBehaviour {
     Block GetBlk(int idx,int chg) {
         Block ret = null;
         int col = idx % 5 + chg;
-        if (col < 0 || col > 4) {
+        if (idx < 0 || col < 0 || col > 4) {
             return ret;
         }
         idx = idx + chg;
