@@ -51,6 +51,9 @@ particle_System_GameObject.transform.parent = transform;
 //Don't play on destroy if it is looping
 if(particle_System_GameObject.GetComponent<ParticleSystem>().loop){ play_On_Destroy = false; }
 
+//Check Play Options
+CheckPlayOptions();
+
 }//END ReceiveParticleSystem
 
 

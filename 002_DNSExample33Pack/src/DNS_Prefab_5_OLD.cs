@@ -48,6 +48,7 @@ public class DNS_Prefab_5_OLD : MonoBehaviour {
 	
 	//Color Fading Effects
 	public bool color_Fader; public float color_Fader_Rate; public Color color_Fader_Start; public Color color_Fader_End;
+	private float color_Fader_Position;
 	
 	
 //Update Intialization
@@ -102,8 +103,8 @@ transform.localScale = Vector3.Lerp(transform.localScale, new Vector3(spring_Min
 }//END Spring
 
 //Color Fading
-if(color_Fader){ ui_Text.color = Color.Lerp(color_Fader_Start, color_Fader_End, color_Fader_Rate);
-if(color_Fader_Rate < 1){ color_Fader_Rate += Time.deltaTime * color_Fader_Rate; } }
+if(color_Fader){ ui_Text.color = Color.Lerp(color_Fader_Start, color_Fader_End, color_Fader_Position);
+if(color_Fader_Position < 1){ color_Fader_Position += Time.deltaTime * color_Fader_Rate; } }
 
 }//END Update
 

@@ -115,6 +115,7 @@ public class DNS_Prefab_3_OLD:MonoBehaviour
 	public Color color_Fader_Start;
 	//What color should they end as (overrided by explicit color sent from damage actor)
 	public Color color_Fader_End;
+	private float color_Fader_Position;
 
 	//--------------------------------------------------------------------
 	
@@ -239,11 +240,11 @@ public class DNS_Prefab_3_OLD:MonoBehaviour
 				//This happens much faster if color_Fader_Rate is higher (and if rate is higher, stretch is shorter)
 				if (color_Fader == true)
 				{
-					ui_Text.color = Color.Lerp(color_Fader_Start,color_Fader_End, color_Fader_Rate);
+					ui_Text.color = Color.Lerp(color_Fader_Start,color_Fader_End, color_Fader_Position);
 					
-					if (color_Fader_Rate < 1)
+					if (color_Fader_Position < 1)
 					{
-						color_Fader_Rate += Time.deltaTime * (color_Fader_Rate);
+						color_Fader_Position += Time.deltaTime * (color_Fader_Rate);
 					}
 				}
 	}

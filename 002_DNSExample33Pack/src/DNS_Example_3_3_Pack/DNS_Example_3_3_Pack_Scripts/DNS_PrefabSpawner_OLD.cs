@@ -7,7 +7,7 @@ public class DNS_PrefabSpawner_OLD : MonoBehaviour
     public GameObject[] DNS_Prefabs;
     private int DNS_Prefabs_Index;
     public bool Spawn_At_Contact_Point;
-    private Vector3 DNS_SpawnPoint;
+    private Vector3? DNS_SpawnPoint;
     private bool follow_Spawner;
     private GameObject damage_Number_Spawned;
 
@@ -17,7 +17,7 @@ public class DNS_PrefabSpawner_OLD : MonoBehaviour
     {
         if (!Spawn_At_Contact_Point || follow_Spawner) 
             DNS_SpawnPoint = transform.position;
-        damage_Number_Spawned = UnityEngine.Object.Instantiate(DNS_Prefabs[DNS_Prefabs_Index], DNS_SpawnPoint, Quaternion.identity);
+        damage_Number_Spawned = UnityEngine.Object.Instantiate(DNS_Prefabs[DNS_Prefabs_Index], DNS_SpawnPoint ?? transform.position, Quaternion.identity);
         damage_Number_Spawned.SendMessage("ReceiveDamageNumberStats", stats, SendMessageOptions.DontRequireReceiver);
     }
 

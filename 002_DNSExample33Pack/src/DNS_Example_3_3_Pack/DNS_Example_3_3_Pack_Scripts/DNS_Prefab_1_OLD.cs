@@ -43,6 +43,7 @@ public class DNS_Prefab_1_OLD : MonoBehaviour
     public float color_Fader_Rate;
     public Color color_Fader_Start;
     public Color color_Fader_End;
+    private float color_Fader_Position;
 
     public virtual void OnEnable() 
     {
@@ -99,9 +100,9 @@ public class DNS_Prefab_1_OLD : MonoBehaviour
         }
         if (color_Fader) 
         {
-            ui_Text.color = Color.Lerp(color_Fader_Start, color_Fader_End, color_Fader_Rate);
-            if (!(color_Fader_Rate >= 1)) 
-                color_Fader_Rate += Time.deltaTime * color_Fader_Rate;
+            ui_Text.color = Color.Lerp(color_Fader_Start, color_Fader_End, color_Fader_Position);
+            if (!(color_Fader_Position >= 1)) 
+                color_Fader_Position += Time.deltaTime * color_Fader_Rate;
         }
     }
 

@@ -30,6 +30,7 @@ public class DNS_Prefab_EXAMPLE_PS_OLD : MonoBehaviour
         particle_System_GameObject = (GameObject)Instantiate(Resources.Load(received_ParticleSystem), transform.position, Quaternion.identity);
         particle_System_GameObject.transform.parent = transform;
         if (particle_System_GameObject.GetComponent<ParticleSystem>().loop) play_On_Destroy = false;
+        CheckPlayOptions();
     }
 
     public virtual void OnDestroy() 

@@ -47,6 +47,7 @@ public class DNS_Prefab_6_PS_OLD : MonoBehaviour
 		{
 			play_On_Destroy = false;
 		}
+		CheckPlayOptions();
 	}
 
 	public virtual void OnDestroy () 
